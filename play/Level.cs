@@ -14,6 +14,7 @@ public class Level
     public GameObject root, table, cookie, floor, chocolate, classic, funFetti, endScreen;
     public GameObject[] walls = new GameObject[4];
     public Transform[] seats = new Transform[3];
+    public List<Seat> seatGroup = new List<Seat>();
     public Camera camera;
     public Animator cameraAnimator, comboAnimator, catHead, nice;
     public CameraShaking cameraShaking;
@@ -93,7 +94,6 @@ public class Level
 
         GameObject client = Make("Client", prefabs);
         Set(client.AddComponent<MooveCharacter>(), "speed", 3f, "waitingTime", 8f);
-        var seatGroup = new List<Seat>();
         for (int i = 0; i < 3; i++)
         {
             seats[i] = Make("Seat", root, i * 3 - 3, 0, 4).transform;
