@@ -59,21 +59,19 @@ public class CookieManager : MonoBehaviour
             // Scales the force so its larger horizontal part is at most maxSpeed, keeping
             // direction. E.g. force (30,0,10) with maxSpeed 10 gives div 3 and impulse (10,0,3.3).
             float div = 1;
-            // Each branch also needs its axis to dominate in the same sign, so some diagonal drags
-            // above maxSpeed keep div 1.
-            if (force.x > maxSpeed && force.x > force.z)
+            if (force.x > maxSpeed && force.x >= Mathf.Abs(force.z))
             {
                 div = force.x / maxSpeed;
             }
-            else if (force.x < -maxSpeed && force.x < force.z)
+            else if (force.x < -maxSpeed && -force.x >= Mathf.Abs(force.z))
             {
                 div = -force.x / maxSpeed;
             }
-            else if (force.z > maxSpeed && force.z > force.x)
+            else if (force.z > maxSpeed && force.z > Mathf.Abs(force.x))
             {
                 div = force.z / maxSpeed;
             }
-            else if (force.z < -maxSpeed && force.z < force.x)
+            else if (force.z < -maxSpeed && -force.z > Mathf.Abs(force.x))
             {
                 div = -force.z / maxSpeed;
             }

@@ -36,13 +36,13 @@ public class CupcakeSpawner : MonoBehaviour
 
 
     /// <summary>
-    /// Only after at least one relaunch is the stored cupcakeStart layout cloned in; the first
-    /// enable keeps the scene's own children.
+    /// Only once a launch has cleared the station is the stored cupcakeStart layout cloned in; the
+    /// first enable keeps the scene's own children, and a rebuilt layout stays until a new launch.
     /// </summary>
     void OnEnable()
     { 
        
-        if (firstInitialiazed)
+        if (firstInitialiazed && canDestroy)
         {
             canDestroy = false;
             GameObject init = Instantiate(cupcakeStart);

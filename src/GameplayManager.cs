@@ -96,7 +96,7 @@ public class GameplayManager : MonoBehaviour
     public void setGameFinished()
     {
         // Score from 0 to 10, rounded down by integer division. E.g. 7 served of 9 entered gives
-        // 70/9 = 7. No client entered divides by zero.
-        statePlay.enableEndOfGame(10 * clientServedCounter / clientEnteredCounter);
+        // 70/9 = 7. No client entered gives 0.
+        statePlay.enableEndOfGame(10 * clientServedCounter / Mathf.Max(clientEnteredCounter, 1));
     }
 }

@@ -12,7 +12,7 @@ public class data
     {
         get
         {
-            // Loaded lazily on first access, so a missing or unreadable file throws here.
+            // Loaded lazily on first access; with no save file yet it starts from the defaults.
             if (instance == null)
             {
                 instance = Load();
@@ -30,6 +30,7 @@ public class data
 
     public static data Load()
     {
+        if (!File.Exists("object.txt")) return new data();
         string json = File.ReadAllText("object.txt");
 
         return JsonConvert.DeserializeObject<data>(json);

@@ -67,9 +67,10 @@ public class GameTests
     [InlineData(-3, 1, -10, 10 / 3f)]
     [InlineData(1, 3, 10 / 3f, 10)]
     [InlineData(1, -3, 10 / 3f, -10)]
-    [InlineData(3, 3, 12, 12)]
+    [InlineData(3, 3, 10, 10)]
+    [InlineData(3, -4, 7.5f, -10)]
     [InlineData(1, 0.5f, 4, 2)]
-    public void FlickScalesItsLargerDominantHorizontalPartToMaxSpeed(float dx, float dz, float vx, float vz)
+    public void FlickScalesItsLargerHorizontalPartToMaxSpeed(float dx, float dz, float vx, float vz)
     {
         Level.Run(0.1f);
         level.Drag(Vector3.zero, new Vector3(dx, 0, dz));
@@ -267,8 +268,10 @@ public class GameTests
     }
 
     [Fact]
-    public void ScoreIsRoundedDown()
+    public void ScoreIsRoundedDownAndZeroWithNoClient()
     {
+        level.gameplay.setGameFinished();
+        Assert.Equal("0", level.score.text);
         for (int i = 0; i < 9; i++) level.gameplay.setClientArrived();
         for (int i = 0; i < 7; i++) level.gameplay.setClientCounter();
         level.gameplay.setGameFinished();
@@ -346,6 +349,11 @@ public class GameTests
         Assert.Equal(new[] { -1.5f, 0, 1.5f }, Enumerable.Range(0, 3).Select(i => Cupcake(i).transform.localPosition.x).OrderBy(x => x));
         Level.Contact(Cupcake(0), level.walls[0]);
         Assert.Equal("1", level.comboText.text);
+
+        level.root.SetActive(false);
+        level.root.SetActive(true);
+        Level.Run(Level.Frame);
+        Assert.Equal(3, level.station.transform.childCount);
     }
 
     [Fact]
@@ -361,7 +369,7 @@ public class GameTests
         Directory.SetCurrentDirectory(Path.GetTempPath());
         try
         {
-            Assert.Throws<FileNotFoundException>(() => data.Load());
+            Assert.Equal(0, data.Load().currentLevel);
         }
         finally
         {

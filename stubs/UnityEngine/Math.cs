@@ -1,4 +1,4 @@
-// A stand-in for the Unity engine, not the engine: its vectors, rotations and random numbers, as
+// A stand-in for the Unity engine, not the engine: its vectors, rotations, random numbers and Mathf, as
 // the engine defines them, with only the members that the game calls.
 using System;
 
@@ -120,5 +120,12 @@ namespace UnityEngine
 
         // The maximum is included.
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+    }
+
+    public static class Mathf
+    {
+        public static float Abs(float f) => MathF.Abs(f);
+
+        public static int Max(int a, int b) => Math.Max(a, b);
     }
 }
