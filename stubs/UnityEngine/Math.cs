@@ -1,5 +1,5 @@
-// A stand-in for the Unity engine, not the engine: its vectors, rotations, random numbers and Mathf, as
-// the engine defines them, with only the members that the game calls.
+// A stand-in for the Unity engine, not the engine: its vectors, rotations, random numbers and
+// Mathf, as the engine defines them, with only the members that the game calls.
 using System;
 
 namespace UnityEngine
