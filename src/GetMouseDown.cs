@@ -37,14 +37,12 @@ public class GetMouseDown : MonoBehaviour
     }
     void OnMouseUp()
     {
-        Vector3 finalPosition = Input.mousePosition;
         Ray ray = camera3D.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         // Releasing off the collider, or beyond 100 units, flicks nothing.
         if (GetComponent<Collider>().Raycast(ray, out hit, 100.0f))
         {
-            finalPosition = hit.point;
-            cookieManager.getFinalPosition(finalPosition);
+            cookieManager.getFinalPosition(hit.point);
         }
     }
 }
